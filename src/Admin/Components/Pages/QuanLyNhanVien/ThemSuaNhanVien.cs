@@ -83,6 +83,9 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 builder.CloseElement();
             }
             builder.OpenComponent<ThemChucVu>(25);
+            builder.AddComponentParameter(26, "showModal", showChucVu);
+            builder.AddComponentParameter(27, "OnClose", EventCallback.Factory.Create(this, () => showChucVu = false));
+            builder.AddComponentParameter(28, "OnLoad", EventCallback.Factory.Create(this, OnInitializedAsync));
             builder.CloseComponent();
         }
 
@@ -139,6 +142,12 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 }
             }));
             builder.CloseComponent();
+            builder.OpenElement(49, "button");
+            builder.AddAttribute(50, "type", "button");
+            builder.AddAttribute(51, "class", "btn btn-outline-primary btn-sm ms-2");
+            builder.AddAttribute(52, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ThemChucVu));
+            builder.AddMarkupContent(53, "<i class=\"fas fa-plus me-1\"></i>Thêm chức vụ");
+            builder.CloseElement();
             builder.CloseElement();
 
             builder.OpenElement(27, "div");
@@ -231,8 +240,8 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 });
                 return;
             }
-            if ((!string.IsNullOrWhiteSpace(currentnhanvien.Ten) && Regex.IsMatch(currentnhanvien.Ten, @"[\d]|[^a-zA-Z0-9\s]")) ||
-                (!string.IsNullOrWhiteSpace(currentnhanvien.Ho) && Regex.IsMatch(currentnhanvien.Ho, @"[\d]|[^a-zA-Z0-9\s]")) )
+            if ((!string.IsNullOrWhiteSpace(currentnhanvien.Ten) && Regex.IsMatch(currentnhanvien.Ten, @"[\d]|[^\p{L}0-9\s]")) ||
+                (!string.IsNullOrWhiteSpace(currentnhanvien.Ho) && Regex.IsMatch(currentnhanvien.Ho, @"[\d]|[^\p{L}0-9\s]")) )
             {
                 string s = isEdit ? "Sửa" : "Thêm";
                 await JS.InvokeVoidAsync("Swal.fire", new
