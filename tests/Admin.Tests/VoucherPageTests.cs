@@ -1,5 +1,7 @@
 using Admin.Components.Pages.GiamGia;
 using AngleSharp.Dom;
+using Microsoft.AspNetCore.Components.Forms;
+using MiniExcelLibs;
 
 public class VoucherPageTests : BunitContext
 {
@@ -109,5 +111,63 @@ public class VoucherPageTests : BunitContext
     {
         ClickAction("VOU001", "fa-trash");
         Assert.Equal(new[] { "VOU002", "VOU003" }, Codes());
+    }
+
+    private byte[] ExportedFile()
+    {
+        ClickButton("Xuất Excel");
+        var download = JSInterop.Invocations.Single(i => i.Identifier == "downloadFile");
+        Assert.Equal("vouchers.xlsx", download.Arguments[0]);
+        return (byte[])download.Arguments[1]!;
+    }
+
+    [Fact]
+    public void View_ShowsTheVoucherDetailsInAPopup()
+    {
+        ClickAction("VOU002", "fa-eye");
+        var popup = System.Net.WebUtility.HtmlDecode(JSInterop.Invocations.Single(i => i.Identifier == "Swal.fire").Arguments[0]!.ToString());
+        Assert.Contains("VOU002", popup);
+        Assert.Contains("Voucher người dùng mới", popup);
+        Assert.Contains("Cố định", popup);
+        Assert.Contains("01/07/2024 - 31/12/2024", popup);
+        Assert.Contains("Hết hạn", popup);
+    }
+
+    [Fact]
+    public void Export_HandsTheBrowserAnXlsxOfTheVouchers()
+    {
+        var rows = MiniExcel.Query<API.Models.GiamGia>(new MemoryStream(ExportedFile())).ToList();
+        Assert.Equal(new[] { "VOU001", "VOU002", "VOU003" }, rows.Select(r => r.Id));
+        Assert.Equal(20, rows[0].PhanTramKhuyenMai);
+        Assert.Equal(50000, rows[1].SoTienKhuyenMai);
+    }
+
+    [Fact]
+    public void Import_AddsTheRowsOfAnExportedFileAndWarnsOnAFileThatIsNoSpreadsheet()
+    {
+        var file = ExportedFile();
+        ClickAction("VOU001", "fa-trash");
+        ClickButton("Nhập Excel");
+        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(file, "vouchers.xlsx"));
+        page.WaitForAssertion(() => Assert.Equal(new[] { "VOU002", "VOU003", "VOU001", "VOU002", "VOU003" }, Codes()));
+        Assert.Contains("20%", Row("VOU001").TextContent);
+
+        ClickButton("Nhập Excel");
+        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("VOU009,Không phải Excel", "vouchers.csv"));
+        page.WaitForAssertion(() => Assert.Contains("Không đọc được file Excel.", JSInterop.Invocations.Last().Arguments[0]!.ToString()));
+        Assert.Equal(5, Codes().Length);
+    }
+
+    [Fact]
+    public void Filter_NarrowsTheRowsToOneDiscountType()
+    {
+        ClickButton("Lọc");
+        ClickButton("Cố định");
+        Assert.Equal(new[] { "VOU002" }, Codes());
+        Assert.DoesNotContain(page.FindAll("button"), b => b.TextContent.Trim() == "Phần trăm");
+
+        ClickButton("Lọc");
+        ClickButton("Phần trăm");
+        Assert.Equal(new[] { "VOU001", "VOU003" }, Codes());
     }
 }

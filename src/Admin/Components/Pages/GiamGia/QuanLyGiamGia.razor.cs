@@ -1,9 +1,12 @@
 using Admin.Components.Pages.GiamGia;
 using API.Models;
+using MiniExcelLibs;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
+using System.Net;
 
 namespace Admin.Components.Pages.GiamGia
 {
@@ -12,6 +15,9 @@ namespace Admin.Components.Pages.GiamGia
     {
         private string activeTab = "all";
         private string searchTerm = "";
+        private string discountFilter = "all";
+        private bool showFilter = false;
+        private bool showImport = false;
         private bool showCreateModal = false;
         private int currentPage = 1;
         private int pageSize = 10;
@@ -75,6 +81,14 @@ namespace Admin.Components.Pages.GiamGia
             new TabItem { Key = "draft", Label = "Nháp" }
         };
 
+        // Discount types of the filter panel, as ThemSuaGiamGia names them
+        private List<TabItem> DiscountTypes = new List<TabItem>
+        {
+            new TabItem { Key = "all", Label = "Tất cả" },
+            new TabItem { Key = "percentage", Label = "Phần trăm" },
+            new TabItem { Key = "fixed", Label = "Cố định" }
+        };
+
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.AddMarkupContent(0, "<link href=\"css/QuanLyGiamGia.css\" rel=\"stylesheet\">");
@@ -105,6 +119,16 @@ namespace Admin.Components.Pages.GiamGia
             builder.AddAttribute(21, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ImportFromExcel));
             builder.AddMarkupContent(22, "<i class=\"fas fa-upload w-4 h-4 mr-2\"></i> Nhập Excel ");
             builder.CloseElement();
+            if (showImport)
+            {
+                builder.OpenRegion(23);
+                builder.OpenComponent<InputFile>(0);
+                builder.AddComponentParameter(1, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, ImportFile));
+                builder.AddAttribute(2, "accept", ".xlsx");
+                builder.AddAttribute(3, "class", "text-sm text-gray-600 self-center");
+                builder.CloseComponent();
+                builder.CloseRegion();
+            }
 
             builder.OpenElement(24, "button");
             builder.AddAttribute(25, "class", "flex items-center px-4 py-2 bg-blue-600 text-white rounded-md hover:bg-blue-700");
@@ -191,6 +215,23 @@ namespace Admin.Components.Pages.GiamGia
             builder.AddAttribute(78, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ShowFilterModal));
             builder.AddMarkupContent(79, "<i class=\"fas fa-filter w-4 h-4 mr-2\"></i> Lọc ");
             builder.CloseElement();
+            if (showFilter)
+            {
+                builder.OpenRegion(80);
+                builder.OpenElement(0, "div");
+                builder.AddAttribute(1, "class", "flex items-center space-x-1 border border-gray-300 rounded-md p-1");
+                foreach (var type in DiscountTypes)
+                {
+                    builder.OpenElement(2, "button");
+                    builder.AddAttribute(3, "class", "px-3 py-1 rounded-md text-sm font-medium "
+                        + (discountFilter == type.Key ? "bg-blue-100 text-blue-700" : "text-gray-500 hover:text-gray-700"));
+                    builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SetDiscountFilter(type.Key)));
+                    builder.AddContent(5, type.Label);
+                    builder.CloseElement();
+                }
+                builder.CloseElement();
+                builder.CloseRegion();
+            }
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();
@@ -412,7 +453,8 @@ namespace Admin.Components.Pages.GiamGia
                 (string.IsNullOrEmpty(searchTerm) ||
                  v.Id.Contains(searchTerm, StringComparison.OrdinalIgnoreCase) ||
                  v.Ten.Contains(searchTerm, StringComparison.OrdinalIgnoreCase)) &&
-                (activeTab == "all" || GetVoucherStatus(v) == activeTab)
+                (activeTab == "all" || GetVoucherStatus(v) == activeTab) &&
+                (discountFilter == "all" || (v.PhanTramKhuyenMai.HasValue ? "percentage" : "fixed") == discountFilter)
             );
 
         private IEnumerable<API.Models.GiamGia> FilteredVouchers
@@ -472,8 +514,27 @@ namespace Admin.Components.Pages.GiamGia
             showCreateModal = true;
         }
 
-        private void ViewVoucher(API.Models.GiamGia voucher)
+        private async Task ViewVoucher(API.Models.GiamGia voucher)
         {
+            var details = new[]
+            {
+                ("Mã", voucher.Id),
+                ("Tên", voucher.Ten),
+                ("Loại & giá trị", voucher.PhanTramKhuyenMai.HasValue
+                    ? $"Phần trăm, {voucher.PhanTramKhuyenMai}%"
+                    : $"Cố định, {voucher.SoTienKhuyenMai?.ToString("N0")}đ"),
+                ("Đơn tối thiểu", $"{voucher.SoTienToiThieu?.ToString("N0")}đ"),
+                ("Số lượng", $"{voucher.Soluong}"),
+                ("Thời hạn", $"{voucher.NgayBatDau?.ToString("dd/MM/yyyy")} - {voucher.NgayKetThuc?.ToString("dd/MM/yyyy")}"),
+                ("Trạng thái", GetStatusText(voucher)),
+                ("Mô tả", voucher.MoTa)
+            };
+            await JSRuntime.InvokeVoidAsync("Swal.fire", new
+            {
+                title = "Chi tiết voucher",
+                html = string.Join("<br>", details.Select(d => $"<b>{d.Item1}:</b> {WebUtility.HtmlEncode(d.Item2)}")),
+                confirmButtonText = "OK"
+            });
         }
 
         private void CopyVoucher(API.Models.GiamGia voucher)
@@ -501,16 +562,50 @@ namespace Admin.Components.Pages.GiamGia
             StateHasChanged();
         }
 
-        private void ExportToExcel()
+        private async Task ExportToExcel()
         {
+            using var stream = new MemoryStream();
+            MiniExcel.SaveAs(stream, vouchers);
+            await JSRuntime.InvokeVoidAsync("downloadFile", "vouchers.xlsx", stream.ToArray());
         }
 
         private void ImportFromExcel()
         {
+            showImport = true;
+        }
+
+        private async Task ImportFile(InputFileChangeEventArgs e)
+        {
+            try
+            {
+                using var stream = new MemoryStream();
+                await e.File.OpenReadStream(10 * 1024 * 1024).CopyToAsync(stream);
+                stream.Position = 0;
+                vouchers.AddRange(MiniExcel.Query<API.Models.GiamGia>(stream, excelType: ExcelType.XLSX).ToList());
+                showImport = false;
+            }
+            catch (Exception)
+            {
+                await JSRuntime.InvokeVoidAsync("Swal.fire", new
+                {
+                    icon = "warning",
+                    title = "Nhập thất bại!",
+                    text = "Không đọc được file Excel.",
+                    confirmButtonText = "OK"
+                });
+            }
         }
 
         private void ShowFilterModal()
         {
+            showFilter = true;
+        }
+
+        private void SetDiscountFilter(string type)
+        {
+            discountFilter = type;
+            currentPage = 1;
+            showFilter = false;
         }
 
         private string GetVoucherStatus(API.Models.GiamGia voucher)
