@@ -22,6 +22,12 @@ public class EmployeePageTests : BunitContext
         Services.AddAutoMapper(cfg => { }, typeof(MappingProfile));
     }
 
+    protected override void Dispose(bool disposing)
+    {
+        api.Dispose();
+        base.Dispose(disposing);
+    }
+
     private IRenderedComponent<QuanLyNhanVien> RenderPage()
     {
         var page = Render<QuanLyNhanVien>();
