@@ -45,8 +45,10 @@ public class VoucherPageTests : BunitContext
     }
 
     [Fact]
-    public void Search_MatchesCodeOrName()
+    public void Search_MatchesCodeOrNameFromAnyPage()
     {
+        for (int i = 0; i < 8; i++) ClickAction("VOU001", "fa-copy");
+        ClickButton("Sau");
         page.Find("input[placeholder='Tìm kiếm voucher...']").Input("flash");
         Assert.Equal(new[] { "VOU003" }, Codes());
         page.Find("input[placeholder='Tìm kiếm voucher...']").Input("vou002");
@@ -96,6 +98,14 @@ public class VoucherPageTests : BunitContext
 
         Assert.Equal(new[] { "VOU001", "VOU002", "VOU003" }, Codes());
         Assert.Contains("Voucher đã sửa", Row("VOU002").TextContent);
+
+        ClickAction("VOU001", "fa-copy");
+        ClickAction("VOU001", "fa-copy");
+        page.FindAll("tbody tr")[4].QuerySelector("i.fa-edit")!.ParentElement!.Click();
+        page.Find("input[placeholder='Tên hiển thị']").Change("Bản sao đã sửa");
+        page.Find("form").Submit();
+        Assert.Contains("Copy of", page.FindAll("tbody tr")[3].TextContent);
+        Assert.Contains("Bản sao đã sửa", page.FindAll("tbody tr")[4].TextContent);
     }
 
     [Fact]
@@ -111,6 +121,11 @@ public class VoucherPageTests : BunitContext
     {
         ClickAction("VOU001", "fa-trash");
         Assert.Equal(new[] { "VOU002", "VOU003" }, Codes());
+
+        for (int i = 0; i < 9; i++) ClickAction("VOU002", "fa-copy");
+        ClickButton("Sau");
+        ClickAction("COPY_VOU002", "fa-trash");
+        Assert.Equal(10, Codes().Length);
     }
 
     private byte[] ExportedFile()

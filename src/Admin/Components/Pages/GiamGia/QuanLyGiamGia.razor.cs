@@ -205,7 +205,7 @@ namespace Admin.Components.Pages.GiamGia
             builder.AddAttribute(71, "placeholder", "Tìm kiếm voucher...");
             builder.AddAttribute(72, "class", "pl-10 pr-4 py-2 border border-gray-300 rounded-md focus:outline-none focus:ring-2 focus:ring-blue-500 w-64");
             builder.AddAttribute(73, "value", BindConverter.FormatValue(searchTerm));
-            builder.AddAttribute(74, "oninput", EventCallback.Factory.CreateBinder(this, value => searchTerm = value, searchTerm));
+            builder.AddAttribute(74, "oninput", EventCallback.Factory.CreateBinder(this, value => { searchTerm = value; currentPage = 1; }, searchTerm));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
             builder.CloseElement();
@@ -497,7 +497,7 @@ namespace Admin.Components.Pages.GiamGia
             else
             {
                 // Cập nhật
-                var index = vouchers.FindIndex(v => v.Id == selectedVoucher.Id);
+                var index = vouchers.IndexOf(selectedVoucher);
                 if (index >= 0)
                 {
                     vouchers[index] = voucher;
@@ -559,6 +559,7 @@ namespace Admin.Components.Pages.GiamGia
         private void DeleteVoucher(API.Models.GiamGia voucher)
         {
             vouchers.Remove(voucher);
+            currentPage = Math.Max(1, Math.Min(currentPage, totalPages));
             StateHasChanged();
         }
 
