@@ -33,7 +33,7 @@ namespace Admin.Components.Pages.GiamGia
                 {
                     Id = Voucher.Id,
                     Ten = Voucher.Ten,
-                    PhanTranKhuyenMai = Voucher.PhanTramKhuyenMai,
+                    PhanTramKhuyenMai = Voucher.PhanTramKhuyenMai,
                     SoTienKhuyenMai = Voucher.SoTienKhuyenMai,
                     SoTienToiThieu = Voucher.SoTienToiThieu,
                     Soluong = Voucher.Soluong,
@@ -72,7 +72,7 @@ namespace Admin.Components.Pages.GiamGia
             {
                 Id = formData.Id,
                 Ten = formData.Ten,
-                PhanTramKhuyenMai = discountType == "percentage" ? formData.PhanTranKhuyenMai : null,
+                PhanTramKhuyenMai = discountType == "percentage" ? formData.PhanTramKhuyenMai : null,
                 SoTienKhuyenMai = discountType == "fixed" ? formData.SoTienKhuyenMai : null,
                 SoTienToiThieu = formData.SoTienToiThieu,
                 Soluong = formData.Soluong,
@@ -99,7 +99,7 @@ namespace Admin.Components.Pages.GiamGia
             public string Ten { get; set; } = "";
 
             [Range(1, 100, ErrorMessage = "Phần trăm giảm giá phải từ 1% đến 100%")]
-            public int? PhanTranKhuyenMai { get; set; }
+            public int? PhanTramKhuyenMai { get; set; }
 
             [Range(1000, float.MaxValue, ErrorMessage = "Số tiền giảm giá tối thiểu 1,000đ")]
             public float? SoTienKhuyenMai { get; set; }
