@@ -39,7 +39,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 builder.OpenElement(11, "button");
                 builder.AddAttribute(12, "type", "button");
                 builder.AddAttribute(13, "class", "btn-close");
-                builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseModel));
+                builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseModal));
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -77,14 +77,14 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             builder.OpenElement(11, "button");
             builder.AddAttribute(12, "type", "button");
             builder.AddAttribute(13, "class", "btn btn-secondary me-2");
-            builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseModel));
+            builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseModal));
             builder.AddMarkupContent(15, "<i class=\"fas fa-times me-2\"></i>Hủy");
             builder.CloseElement();
             builder.AddMarkupContent(16, "<button type=\"submit\" class=\"btn btn-primary\"><i class=\"fas fa-save me-2\"></i>Lưu</button>");
             builder.CloseElement();
         }
 
-        private async Task CloseModel()
+        private async Task CloseModal()
         {
             currentchucvu = new ChucVu();
             await OnLoad.InvokeAsync();
@@ -123,7 +123,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                     text = "Có lỗi khi lưu chức vụ."
                 });
             }
-            await CloseModel();
+            await CloseModal();
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 builder.OpenElement(15, "button");
                 builder.AddAttribute(16, "type", "button");
                 builder.AddAttribute(17, "class", "btn-close");
-                builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseModel));
+                builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseModal));
                 builder.CloseElement();
                 builder.CloseElement();
 
@@ -175,7 +175,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             builder.OpenElement(43, "button");
             builder.AddAttribute(44, "type", "button");
             builder.AddAttribute(45, "class", "btn btn-secondary me-2");
-            builder.AddAttribute(46, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseModel));
+            builder.AddAttribute(46, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseModal));
             builder.AddMarkupContent(47, "<i class=\"fas fa-times me-2\"></i>Hủy");
             builder.CloseElement();
             builder.AddMarkupContent(48, "<button type=\"submit\" class=\"btn btn-primary\"><i class=\"fas fa-save me-2\"></i>Lưu</button>");
@@ -212,7 +212,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
         {
             chucVus = await apiService.GetAsync<List<ChucVu>>("ChucVu");
         }
-        private async Task CloseModel()
+        private async Task CloseModal()
         {
             currentnhanvien = new NhanVienDTO { NgaySinh = DateTime.Today };
             await OnLoad.InvokeAsync();
@@ -313,7 +313,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                         text = "Nhân viên không tồn tại",
                         confirmButtonText = "OK"
                     });
-                    CloseModel();
+                    CloseModal();
                     return;
 
                 }
@@ -355,7 +355,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                     });
                 }
             }
-            CloseModel();
+            CloseModal();
         }
         protected override async Task OnParametersSetAsync()
         {
