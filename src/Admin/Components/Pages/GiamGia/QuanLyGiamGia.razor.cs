@@ -461,9 +461,7 @@ namespace Admin.Components.Pages.GiamGia
         {
             get
             {
-                var filtered = MatchingVouchers;
-
-                return filtered.Skip((currentPage - 1) * pageSize).Take(pageSize);
+                return MatchingVouchers.Skip((currentPage - 1) * pageSize).Take(pageSize);
             }
         }
 

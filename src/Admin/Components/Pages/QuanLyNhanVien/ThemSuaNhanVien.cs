@@ -230,11 +230,10 @@ namespace Admin.Components.Pages.QuanLyNhanVien
         {
             if (string.IsNullOrWhiteSpace(currentnhanvien.Ten)&& string.IsNullOrWhiteSpace(currentnhanvien.Ho)) 
             {
-                string s = isEdit ? "Sửa" : "Thêm";
                 await JS.InvokeVoidAsync("Swal.fire", new
                 {
                     icon = "warning",
-                    title = s+ " thất bại!",
+                    title = (isEdit ? "Sửa" : "Thêm") + " thất bại!",
                     text = "Chưa nhập thông tin Họ Tên",
                     confirmButtonText = "OK"
                 });
@@ -243,11 +242,10 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             if ((!string.IsNullOrWhiteSpace(currentnhanvien.Ten) && Regex.IsMatch(currentnhanvien.Ten, @"[\d]|[^\p{L}0-9\s]")) ||
                 (!string.IsNullOrWhiteSpace(currentnhanvien.Ho) && Regex.IsMatch(currentnhanvien.Ho, @"[\d]|[^\p{L}0-9\s]")) )
             {
-                string s = isEdit ? "Sửa" : "Thêm";
                 await JS.InvokeVoidAsync("Swal.fire", new
                 {
                     icon = "warning",
-                    title = s+ " thất bại!",
+                    title = (isEdit ? "Sửa" : "Thêm") + " thất bại!",
                     text = "Họ hoặc tên chứa ký tự đặc biệt",
                     confirmButtonText = "OK"
                 });
